@@ -160,7 +160,7 @@ namespace VistaBatterySaver {
 		/// Look up a running process by application name
 		/// </summary>
 		/// <param name="applicationName">name of application working now, like calc.exe</param>
-		/// <returns>The process id of the first match, empty if not exists, null if processes cannot be listed</returns>
+		/// <returns>The process ids of every match, empty if not exists, null if processes cannot be listed</returns>
 		public static IntPtr[] GetProcessHandle(string applicationName) {
 			List<IntPtr> processRunning = new List<IntPtr>();
 			IntPtr handle = IntPtr.Zero;
@@ -185,18 +185,15 @@ namespace VistaBatterySaver {
 				do {
 					// compare each entry
 					if (String.Compare(info.szExeFile, applicationName, true) == 0) {
-						// found match, return its processID
+						// found match, keep its processID
 						processRunning.Add(new IntPtr(info.th32ProcessID));
-						// The search stops at the first match, so the array never holds more than
-						// one id.
-						return processRunning.ToArray();
 					}
 				}
 				while (NativeMethods.Process32Next(handle, ref info) != 0);
 			}
 			catch {
 				// The exception is rethrown unchanged, and the finally block still closes the
-				// snapshot handle, as it also does on both early returns.
+				// snapshot handle, as it also does on the early return.
 				throw;
 			}
 			finally {

@@ -273,6 +273,7 @@ namespace VistaBatterySaver
 			this.helpToolStripMenuItem.BackgroundImage = null;
 			this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
 			this.helpToolStripMenuItem.ShortcutKeyDisplayString = null;
+			this.helpToolStripMenuItem.Click += new System.EventHandler(this.frmMain_HelpRequested);
 			// 
 			// aboutToolStripMenuItem
 			// 
@@ -1115,6 +1116,7 @@ namespace VistaBatterySaver
 			if (rbAeroLess.Checked)
 			{
 				Settings.Default.AeroActive = 2;
+				Settings.Default.AeroActiveLevel = nudAero.Value;
 				PowerMngr.GetManager().HandleAero(Settings.Default.AeroActiveLevel < (decimal)(SystemInformation.PowerStatus.BatteryLifePercent * 100));
 			}
 		}
@@ -1127,6 +1129,7 @@ namespace VistaBatterySaver
 			if (rbSidebarLess.Checked)
 			{
 				Settings.Default.SidebarActive = 2;
+				Settings.Default.SidebarActiveLevel = nudSidebar.Value;
 				PowerMngr.GetManager().HandleSidebar(Settings.Default.SidebarActiveLevel < (decimal)(SystemInformation.PowerStatus.BatteryLifePercent * 100));
 			}
 		}
@@ -1181,6 +1184,7 @@ namespace VistaBatterySaver
 
 		private void frmMain_HelpRequested(object sender, EventArgs hlpevent)
 		{
+			MessageBox.Show(Resources.msgHelp.Replace('|', '\n'), Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 
 		#endregion

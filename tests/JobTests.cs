@@ -1,0 +1,122 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using VistaBatterySaver.Properties;
+using Xunit;
+
+namespace VistaBatterySaver.Tests {
+
+	/// <summary>
+	/// One test a job, through frmMain as Program creates it and the stand-in machine.
+	/// </summary>
+	public class JobTests : Desk {
+		[Fact]
+		public void Start_ListsTheStandInPlansAndSelectsTheSavedOnes() {
+			Guid quiet = Guid.NewGuid();
+			Write("plans", Balanced + " Balanced\n" + High + " High performance\n" + quiet + " Quiet");
+			Settings.Default.PWPlug = High;
+			Settings.Default.PWBattery = quiet;
+			Open();
+			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBut");
+			string[] names = { "Balanced", "High performance", "Quiet" };
+			Assert.Equal(names, plug.Items.Cast<object>().Select(p => p.ToString()));
+			Assert.Equal(names, battery.Items.Cast<object>().Select(p => p.ToString()));
+			Assert.Equal("High performance", plug.SelectedItem.ToString());
+			Assert.Equal("Quiet", battery.SelectedItem.ToString());
+		}
+
+		[Fact]
+		public void PowerSourceChange_SwitchesPlanAeroAndSidebar() {
+			StartSidebar();
+			Open();
+			Write("battery", "dc 60");
+			Assert.True(Pump(Saver.ToString()));
+			Assert.Equal("0", Read("composition"));
+			Assert.True(Pump(() => !Helper.IsSidebarRunning));
+			Assert.Equal(Resources.strOff, Get<Label>("lblAeroStatus").Text);
+			Assert.Equal(Resources.strOff, Get<Label>("lblSidebarStatus").Text);
+
+			Write("battery", "ac 60");
+			Assert.True(Pump(Balanced.ToString()));
+			Assert.Equal("1", Read("composition"));
+			Assert.True(Helper.IsSidebarRunning);
+			Assert.Equal(Resources.strOn, Get<Label>("lblAeroStatus").Text);
+			Assert.Equal(Resources.strOn, Get<Label>("lblSidebarStatus").Text);
+		}
+
+		[Fact]
+		public void BatteryLevel_TurnsAeroOffAtOrBelowTheLevelAndOnAbove() {
+			Open();
+			Settings.Default.AeroActive = 2;
+			Settings.Default.AeroActiveLevel = 30;
+			Write("battery", "dc 30");
+			Assert.True(Pump(() => Read("composition") == "0"));
+			Write("battery", "dc 31");
+			Assert.True(Pump(() => Read("composition") == "1"));
+		}
+
+		[Fact]
+		public void ApplyStoresTheSettingsAndCancelBringsThemBack() {
+			Open();
+			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBut");
+			CheckBox notify = Get<CheckBox>("cbNotifyShow"), startup = Get<CheckBox>("cbStartup");
+			NumericUpDown level = Get<NumericUpDown>("nudAero");
+			// Changing a policy's radio button reads SystemInformation.PowerStatus, which Mono lacks:
+			// the stored policy is changed instead, and Apply stores the checked one.
+			Settings.Default.AeroActive = 1;
+			plug.SelectedIndex = 1;
+			battery.SelectedIndex = 0;
+			notify.Checked = true;
+			level.Value = 45;
+			Call("btApply_Click");
+			Settings.Default.Reload();
+			Assert.Equal(High, Settings.Default.PWPlug);
+			Assert.Equal(Balanced, Settings.Default.PWBattery);
+			Assert.True(Settings.Default.DisableNotifications);
+			Assert.True(Settings.Default.RunInStartup);
+			Assert.Equal(0, Settings.Default.AeroActive);
+			Assert.Equal(45m, Settings.Default.AeroActiveLevel);
+			using (RegistryKey run = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
+				Assert.Equal(Application.ExecutablePath, run.GetValue("VistaBatterySaver"));
+
+			plug.SelectedIndex = 2;
+			notify.Checked = false;
+			startup.Checked = false;
+			level.Value = 10;
+			Call("btCancel_Click");
+			Assert.Equal("High performance", plug.SelectedItem.ToString());
+			Assert.True(notify.Checked);
+			Assert.True(startup.Checked);
+			Assert.Equal(45m, level.Value);
+		}
+
+		[Fact]
+		public void Sidebar_StartsFindsAndKillsEveryInstance() {
+			Helper.EnableSidebar(true);
+			Assert.True(Pump(() => Helper.IsSidebarRunning));
+			Helper.EnableSidebar(true);
+			StartSidebar();
+			Assert.Equal(2, Helper.GetProcessHandle("sidebar.exe").Length);
+			Helper.EnableSidebar(false);
+			Assert.True(Pump(() => !Helper.IsSidebarRunning));
+		}
+
+		[Fact]
+		public void HelpAndAbout_OpenWithTheirText() {
+			Open();
+			Assert.Equal(Resources.msgHelp.Replace('|', '\n'), Modal(Get<ToolStripMenuItem>("helpToolStripMenuItem").PerformClick));
+			string about = Modal(Get<ToolStripMenuItem>("aboutToolStripMenuItem").PerformClick);
+			Assert.Contains("VistaBatterySaver", about);
+			Assert.Contains("Version " + typeof(frmMain).Assembly.GetName().Version, about);
+		}
+
+		[Fact]
+		public void Exit_UnregistersThePowerNotifications() {
+			Open();
+			Get<ToolStripMenuItem>("exitToolStripMenuItem").PerformClick();
+			Write("battery", "dc 20");
+			Assert.False(Pump(Saver.ToString()));
+		}
+	}
+}
