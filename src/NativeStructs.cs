@@ -28,7 +28,7 @@ namespace VistaBatterySaver {
 		/// <summary>
 		/// lParam of PBT_POWERSETTINGCHANGE. Both settings that the program registers carry a DWORD.
 		/// </summary>
-		[StructLayout(LayoutKind.Sequential, Pack = 4)]
+		[StructLayout(LayoutKind.Sequential)]
 		public struct POWERBROADCAST_SETTING {
 			public Guid PowerSetting;
 			public uint DataLength;
