@@ -89,14 +89,15 @@ static void format_guid(const GUID *g, char *s) {
 		g->Data4[3], g->Data4[4], g->Data4[5], g->Data4[6], g->Data4[7]);
 }
 
-/* Reads the plans file: their GUIDs and names; returns how many. */
+/* Reads the plans file: their GUIDs and, unless NAMES is NULL, names; returns how many. */
 static int read_plans(GUID *guids, char names[][256]) {
 	char buf[MAX_PLANS * 300], *line, *save = NULL;
 	int count = 0;
 	read_state("plans", default_plans, buf, sizeof buf);
 	for (line = strtok_r(buf, "\n", &save); line && count < MAX_PLANS; line = strtok_r(NULL, "\n", &save)) {
 		if (parse_guid(line, &guids[count])) {
-			snprintf(names[count], 256, "%s", line[36] ? line + 37 : "");
+			if (names)
+				snprintf(names[count], 256, "%s", line[36] ? line + 37 : "");
 			count++;
 		}
 	}
@@ -121,8 +122,7 @@ static int find_plan(const GUID *g, char *name) {
 
 DWORD PowerEnumerate(void *root, const GUID *scheme, const GUID *subgroup, DWORD access, DWORD index, uint8_t *buffer, DWORD *size) {
 	GUID guids[MAX_PLANS];
-	static __thread char names[MAX_PLANS][256];
-	if (index >= (DWORD)read_plans(guids, names))
+	if (index >= (DWORD)read_plans(guids, NULL))
 		return ERROR_NO_MORE_ITEMS;
 	if (buffer && *size >= sizeof(GUID))
 		memcpy(buffer, &guids[index], sizeof(GUID));
