@@ -56,6 +56,28 @@ namespace VistaBatterySaver {
 		}
 
 		/// <summary>
+		/// Power line status, read through GetSystemPowerStatus as Windows' SystemInformation.PowerStatus does
+		/// </summary>
+		public static PowerLineStatus PowerLineStatus {
+			get {
+				NativeMethods.SYSTEM_POWER_STATUS status;
+				NativeMethods.GetSystemPowerStatus(out status);
+				return (PowerLineStatus)status.ACLineStatus;
+			}
+		}
+
+		/// <summary>
+		/// Battery charge as a fraction: 0.42 at 42 %
+		/// </summary>
+		public static float BatteryLifePercent {
+			get {
+				NativeMethods.SYSTEM_POWER_STATUS status;
+				NativeMethods.GetSystemPowerStatus(out status);
+				return status.BatteryLifePercent / 100f;
+			}
+		}
+
+		/// <summary>
 		/// Check if sidebar is running
 		/// </summary>
 		public static bool IsSidebarRunning {

@@ -57,7 +57,29 @@ namespace VistaBatterySaver {
 			public string szExeFile;
 		}
 
+		/// <summary>
+		/// The power source and the battery, as GetSystemPowerStatus reports them
+		/// </summary>
+		[StructLayout(LayoutKind.Sequential)]
+		public struct SYSTEM_POWER_STATUS {
+			/// <summary>
+			/// 0 off line, 1 on line, 255 unknown
+			/// </summary>
+			public byte ACLineStatus;
+			public byte BatteryFlag;
+			/// <summary>
+			/// 0 to 100, 255 unknown
+			/// </summary>
+			public byte BatteryLifePercent;
+			public byte SystemStatusFlag;
+			public int BatteryLifeTime;
+			public int BatteryFullLifeTime;
+		}
+
 		#region kernel32
+
+		[DllImport("kernel32")]
+		public static extern bool GetSystemPowerStatus(out SYSTEM_POWER_STATUS lpSystemPowerStatus);
 
 		[DllImport("kernel32")]
 		public static extern bool GetProductInfo(int dwOSMajorVersion, int dwOSMinorVersion, int dwSpMajorVersion, int dwSpMinorVersion, out int pdwReturnedProductType);

@@ -1064,7 +1064,7 @@ namespace VistaBatterySaver
 			{
 				Settings.Default.AeroActive = (rbAeroOn.Checked ? (byte)0 : (byte)1);
 				// In On/Off mode, the manager is told whether mains power is online.
-				PowerMngr.GetManager().HandleAero(SystemInformation.PowerStatus.PowerLineStatus == PowerLineStatus.Online);
+				PowerMngr.GetManager().HandleAero(Helper.PowerLineStatus == PowerLineStatus.Online);
 			}
 			else if (rbAeroLess.Checked)
 			{
@@ -1072,7 +1072,7 @@ namespace VistaBatterySaver
 				// BatteryLifePercent is a fraction. Example: 0.42 gives 42, so a level of 50
 				// passes false. The test is strict, so a charge equal to the level also passes
 				// false. The level comes from Settings, not from the control.
-				PowerMngr.GetManager().HandleAero(Settings.Default.AeroActiveLevel < (decimal)(SystemInformation.PowerStatus.BatteryLifePercent * 100));
+				PowerMngr.GetManager().HandleAero(Settings.Default.AeroActiveLevel < (decimal)(Helper.BatteryLifePercent * 100));
 			}
 		}
 		private void rbSidebar_CheckedChanged(object sender, EventArgs e)
@@ -1081,12 +1081,12 @@ namespace VistaBatterySaver
 			if (rbSidebarOn.Checked | rbSidebarOff.Checked)
 			{
 				Settings.Default.SidebarActive = (rbSidebarOn.Checked ? (byte)0 : (byte)1);
-				PowerMngr.GetManager().HandleSidebar(SystemInformation.PowerStatus.PowerLineStatus == PowerLineStatus.Online);
+				PowerMngr.GetManager().HandleSidebar(Helper.PowerLineStatus == PowerLineStatus.Online);
 			}
 			else if (rbSidebarLess.Checked)
 			{
 				Settings.Default.SidebarActive = 2;
-				PowerMngr.GetManager().HandleSidebar(Settings.Default.SidebarActiveLevel < (decimal)(SystemInformation.PowerStatus.BatteryLifePercent * 100));
+				PowerMngr.GetManager().HandleSidebar(Settings.Default.SidebarActiveLevel < (decimal)(Helper.BatteryLifePercent * 100));
 			}
 		}
 
@@ -1117,7 +1117,7 @@ namespace VistaBatterySaver
 			{
 				Settings.Default.AeroActive = 2;
 				Settings.Default.AeroActiveLevel = nudAero.Value;
-				PowerMngr.GetManager().HandleAero(Settings.Default.AeroActiveLevel < (decimal)(SystemInformation.PowerStatus.BatteryLifePercent * 100));
+				PowerMngr.GetManager().HandleAero(Settings.Default.AeroActiveLevel < (decimal)(Helper.BatteryLifePercent * 100));
 			}
 		}
 		/// <summary>
@@ -1130,7 +1130,7 @@ namespace VistaBatterySaver
 			{
 				Settings.Default.SidebarActive = 2;
 				Settings.Default.SidebarActiveLevel = nudSidebar.Value;
-				PowerMngr.GetManager().HandleSidebar(Settings.Default.SidebarActiveLevel < (decimal)(SystemInformation.PowerStatus.BatteryLifePercent * 100));
+				PowerMngr.GetManager().HandleSidebar(Settings.Default.SidebarActiveLevel < (decimal)(Helper.BatteryLifePercent * 100));
 			}
 		}
 
@@ -1152,8 +1152,13 @@ namespace VistaBatterySaver
 				notifyIcon.ContextMenuStrip = cmsMain;
 			}
 			// NotifyIcon opens its ContextMenuStrip by itself only on right-click. Invoking the
-			// non-public ShowContextMenu by name lets a left click open a menu too. Renaming that
-			// framework member would throw MissingMethodException here.
+			// non-public ShowContextMenu by name lets a left click open a menu too. A framework
+			// without that member (Mono) shows the assigned strip at the cursor instead.
+			if (notifyIcon.GetType().GetMethod("ShowContextMenu", BindingFlags.Instance | BindingFlags.NonPublic) == null)
+			{
+				notifyIcon.ContextMenuStrip.Show(Cursor.Position);
+				return;
+			}
 			notifyIcon.GetType().InvokeMember(
 				"ShowContextMenu",
 				BindingFlags.Instance | BindingFlags.InvokeMethod | BindingFlags.NonPublic,
@@ -1165,7 +1170,10 @@ namespace VistaBatterySaver
 		private void exitToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			PowerMngr.GetManager().UnregisterForPowerNotifications();
-			Application.Exit();
+			// ExitThread ends the message loop without closing events, which OnClosing would
+			// cancel under Mono. The icon is hidden first, so it leaves the tray at once.
+			notifyIcon.Visible = false;
+			Application.ExitThread();
 		}
 
 		private void showMain(object sender, EventArgs e)

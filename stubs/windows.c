@@ -1,5 +1,5 @@
 /*
- * Stand-in for Windows: the calls the program makes into kernel32 (process list),
+ * Stand-in for Windows: the calls the program makes into kernel32 (process list, power status),
  * powrprof (power plans), dwmapi (desktop composition) and user32 (power
  * notifications), for running it under Mono on Linux. It is not Windows: the
  * stand-in machine keeps its state in plain files in $WINDOWS_STANDIN_DIR
@@ -374,4 +374,27 @@ int UnregisterPowerSettingNotification(void *handle) {
 	}
 	pthread_mutex_unlock(&lock);
 	return result;
+}
+
+/* ---- kernel32: power status, from the battery file ---- */
+
+typedef struct {
+	uint8_t ACLineStatus;
+	uint8_t BatteryFlag;
+	uint8_t BatteryLifePercent;
+	uint8_t SystemStatusFlag;
+	DWORD BatteryLifeTime;
+	DWORD BatteryFullLifeTime;
+} SYSTEM_POWER_STATUS;
+
+/* "ac N" is on line at N %, "dc N" off line at N %; the flags and times are unknown. */
+int GetSystemPowerStatus(SYSTEM_POWER_STATUS *status) {
+	int values[2];
+	read_battery(values);
+	status->ACLineStatus = values[0] ? 0 : 1;
+	status->BatteryFlag = 255;
+	status->BatteryLifePercent = (uint8_t)values[1];
+	status->SystemStatusFlag = 0;
+	status->BatteryLifeTime = status->BatteryFullLifeTime = (DWORD)-1;
+	return 1;
 }
