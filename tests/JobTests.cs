@@ -57,14 +57,44 @@ namespace VistaBatterySaver.Tests {
 		}
 
 		[Fact]
+		public void Policies_TheRadioButtonsTheTrayItemAndTheLevelApplyAtOnce() {
+			StartSidebar();
+			Write("battery", "dc 20");
+			Open();
+			Assert.True(Pump(() => Read("composition") == "0" && !Helper.IsSidebarRunning));
+			// The level is 30 and the battery at 20 %.
+			Get<RadioButton>("rbAeroLess").Checked = true;
+			Assert.Equal("0", Read("composition"));
+			Get<NumericUpDown>("nudAero").Value = 10;
+			Assert.Equal("1", Read("composition"));
+			Get<ToolStripMenuItem>("alwaysDeactivateOnBatteryToolStripMenuItem").PerformClick();
+			Assert.Equal("0", Read("composition"));
+			Get<ToolStripMenuItem>("neverDeactivateOnBatteryToolStripMenuItem").PerformClick();
+			Assert.True(Get<RadioButton>("rbAeroOff").Checked);
+			Assert.Equal("1", Read("composition"));
+			Get<RadioButton>("rbSidebarOff").Checked = true;
+			Assert.True(Pump(() => Helper.IsSidebarRunning));
+		}
+
+		[Fact]
+		public void TrayIcon_LeftClickShowsTheQuickMenuAndRightClickTheMainMenu() {
+			Open();
+			ContextMenuStrip quick = Get<ContextMenuStrip>("cmsOperation"), main = Get<ContextMenuStrip>("cmsMain");
+			Call("notifyIcon_MouseClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+			Assert.True(quick.Visible);
+			quick.Hide();
+			Call("notifyIcon_MouseClick", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
+			Assert.True(main.Visible);
+			main.Hide();
+		}
+
+		[Fact]
 		public void ApplyStoresTheSettingsAndCancelBringsThemBack() {
 			Open();
 			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBut");
 			CheckBox notify = Get<CheckBox>("cbNotifyShow"), startup = Get<CheckBox>("cbStartup");
 			NumericUpDown level = Get<NumericUpDown>("nudAero");
-			// Changing a policy's radio button reads SystemInformation.PowerStatus, which Mono lacks:
-			// the stored policy is changed instead, and Apply stores the checked one.
-			Settings.Default.AeroActive = 1;
+			Get<RadioButton>("rbAeroOff").Checked = true;
 			plug.SelectedIndex = 1;
 			battery.SelectedIndex = 0;
 			notify.Checked = true;
@@ -75,7 +105,7 @@ namespace VistaBatterySaver.Tests {
 			Assert.Equal(Balanced, Settings.Default.PWBattery);
 			Assert.True(Settings.Default.DisableNotifications);
 			Assert.True(Settings.Default.RunInStartup);
-			Assert.Equal(0, Settings.Default.AeroActive);
+			Assert.Equal(1, Settings.Default.AeroActive);
 			Assert.Equal(45m, Settings.Default.AeroActiveLevel);
 			using (RegistryKey run = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
 				Assert.Equal(Application.ExecutablePath, run.GetValue("VistaBatterySaver"));
@@ -97,7 +127,7 @@ namespace VistaBatterySaver.Tests {
 			Assert.True(Pump(() => Helper.IsSidebarRunning));
 			Helper.EnableSidebar(true);
 			StartSidebar();
-			Assert.Equal(2, Helper.GetProcessHandle("sidebar.exe").Length);
+			Assert.True(Pump(() => Helper.GetProcessHandle("sidebar.exe").Length == 2));
 			Helper.EnableSidebar(false);
 			Assert.True(Pump(() => !Helper.IsSidebarRunning));
 		}
@@ -112,9 +142,19 @@ namespace VistaBatterySaver.Tests {
 		}
 
 		[Fact]
-		public void Exit_UnregistersThePowerNotifications() {
+		public void Exit_EndsTheMessageLoopAfterTheWindowWasOpenedAndUnregisters() {
 			Open();
-			Get<ToolStripMenuItem>("exitToolStripMenuItem").PerformClick();
+			Form.Show();
+			bool ended = true;
+			System.Windows.Forms.Timer exit = new System.Windows.Forms.Timer { Interval = 200 }, guard = new System.Windows.Forms.Timer { Interval = 5000 };
+			exit.Tick += delegate { exit.Stop(); Get<ToolStripMenuItem>("exitToolStripMenuItem").PerformClick(); };
+			guard.Tick += delegate { guard.Stop(); ended = false; Application.ExitThread(); };
+			exit.Start();
+			guard.Start();
+			Application.Run();
+			guard.Dispose();
+			Assert.True(ended);
+			Assert.False(Get<NotifyIcon>("notifyIcon").Visible);
 			Write("battery", "dc 20");
 			Assert.False(Pump(Saver.ToString()));
 		}

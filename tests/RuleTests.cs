@@ -23,6 +23,15 @@ namespace VistaBatterySaver.Tests {
 		}
 
 		[Fact]
+		public void Start_WithAStoredBelowLevelPolicyAppliesItAtOnce() {
+			Write("battery", "dc 20");
+			Settings.Default.AeroActive = 2;
+			Open();
+			Assert.True(Get<RadioButton>("rbAeroLess").Checked);
+			Assert.Equal("0", Read("composition"));
+		}
+
+		[Fact]
 		public void PowerPlans_NameFromPowerReadFriendlyNameAndActivePlanReadBack() {
 			Guid own = Guid.NewGuid();
 			Write("plans", Balanced + " Balanced\n" + own + " Économie d'énergie");
