@@ -1153,9 +1153,11 @@ namespace VistaBatterySaver
 			}
 			// NotifyIcon opens its ContextMenuStrip by itself only on right-click. Invoking the
 			// non-public ShowContextMenu by name lets a left click open a menu too. A framework
-			// without that member (Mono) shows the assigned strip at the cursor instead.
+			// without that member (Mono) shows the assigned strip at the cursor instead, after
+			// hiding the other one, which Mono may have opened on this click's release.
 			if (notifyIcon.GetType().GetMethod("ShowContextMenu", BindingFlags.Instance | BindingFlags.NonPublic) == null)
 			{
+				(e.Button == MouseButtons.Left ? cmsMain : cmsOperation).Hide();
 				notifyIcon.ContextMenuStrip.Show(Cursor.Position);
 				return;
 			}
@@ -1183,6 +1185,14 @@ namespace VistaBatterySaver
 			if (notifyIcon.ContextMenuStrip != null)
 			{
 				notifyIcon.ContextMenuStrip.Hide();
+			}
+			// Mono's NotifyIcon keeps a private double_click flag set after a double click, which
+			// stops every later click. It is cleared once this double click's own mouse-up has
+			// passed, so that mouse-up raises no click. Windows' NotifyIcon has no such field.
+			FieldInfo doubleClick = notifyIcon.GetType().GetField("double_click", BindingFlags.Instance | BindingFlags.NonPublic);
+			if (doubleClick != null)
+			{
+				BeginInvoke((MethodInvoker)delegate { doubleClick.SetValue(notifyIcon, false); });
 			}
 			Show();
 			WindowState = FormWindowState.Normal;
@@ -1263,7 +1273,7 @@ namespace VistaBatterySaver
 		/// </summary>
 		private void gbSidebar_EnabledChanged(object sender, EventArgs e)
 		{
-			if (!gbSidebar.Enabled && !Settings.Default.DisableNotifications)
+			if (!gbSidebar.Enabled && Enabled && !Settings.Default.DisableNotifications)
 			{
 				notifyIcon.ShowBalloonTip(5000, Resources.msgSidebarNotRunningTitle, Resources.msgSidebarNotRunning.Replace('|', '\n'), ToolTipIcon.Info);
 				// The handlers are attached per balloon and detached in

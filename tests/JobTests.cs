@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 using VistaBatterySaver.Properties;
@@ -80,12 +81,30 @@ namespace VistaBatterySaver.Tests {
 		public void TrayIcon_LeftClickShowsTheQuickMenuAndRightClickTheMainMenu() {
 			Open();
 			ContextMenuStrip quick = Get<ContextMenuStrip>("cmsOperation"), main = Get<ContextMenuStrip>("cmsMain");
-			Call("notifyIcon_MouseClick", new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+			Tray("OnMouseUp", MouseButtons.Left);
+			Assert.True(quick.Visible);
+			Tray("OnMouseUp", MouseButtons.Right);
+			Assert.True(main.Visible);
+			Assert.False(quick.Visible);
+			main.Hide();
+
+			// A double click, as the tray window raises it, opens the window and leaves later clicks working.
+			Tray("OnDoubleClick", MouseButtons.Left);
+			Tray("OnMouseDoubleClick", MouseButtons.Left);
+			Tray("OnMouseUp", MouseButtons.Left);
+			Assert.True(Form.Visible);
+			Assert.False(quick.Visible);
+			Application.DoEvents();
+			Tray("OnMouseUp", MouseButtons.Left);
 			Assert.True(quick.Visible);
 			quick.Hide();
-			Call("notifyIcon_MouseClick", new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0));
-			Assert.True(main.Visible);
-			main.Hide();
+		}
+
+		/// <summary>
+		/// Calls the tray icon's non-public handler for a mouse event, as its tray window does.
+		/// </summary>
+		void Tray(string handler, MouseButtons button) {
+			typeof(NotifyIcon).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Get<NotifyIcon>("notifyIcon"), new object[] { new MouseEventArgs(button, 1, 0, 0, 0) });
 		}
 
 		[Fact]
@@ -134,11 +153,15 @@ namespace VistaBatterySaver.Tests {
 
 		[Fact]
 		public void HelpAndAbout_OpenWithTheirText() {
+			StartSidebar();
 			Open();
+			Form.Show();
 			Assert.Equal(Resources.msgHelp.Replace('|', '\n'), Modal(Get<ToolStripMenuItem>("helpToolStripMenuItem").PerformClick));
 			string about = Modal(Get<ToolStripMenuItem>("aboutToolStripMenuItem").PerformClick);
 			Assert.Contains("VistaBatterySaver", about);
 			Assert.Contains("Version " + typeof(frmMain).Assembly.GetName().Version, about);
+			// Mono disables the window under a modal box; that must not bring the Sidebar balloon.
+			Assert.Null(Balloon());
 		}
 
 		[Fact]

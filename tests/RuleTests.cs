@@ -13,6 +13,7 @@ namespace VistaBatterySaver.Tests {
 		public void Policies_NeverDeactivateKeepsAeroOnAndASidebarNotRunningAtStartIsLeftAlone() {
 			Open();
 			Assert.False(Get<GroupBox>("gbSidebar").Enabled);
+			Assert.Equal(Resources.msgSidebarNotRunning.Replace('|', '\n'), Balloon());
 			Settings.Default.AeroActive = 1;
 			Write("battery", "dc 90");
 			Assert.True(Pump(Saver.ToString()));
