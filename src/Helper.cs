@@ -318,7 +318,7 @@ namespace VistaBatterySaver {
 			KeyValuePair<Guid, string> power = new KeyValuePair<Guid, string>();
 			Guid SchemeGuid = Guid.Empty;
 
-			IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IntPtr)));
+			IntPtr p;
 
 			if (NativeMethods.PowerGetActiveScheme(IntPtr.Zero, out p) == NativeMethods.ERROR_SUCCESS) {
 				SchemeGuid = (Guid)Marshal.PtrToStructure(p, typeof(Guid));

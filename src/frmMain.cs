@@ -1011,14 +1011,18 @@ namespace VistaBatterySaver
 				Settings.Default.SidebarActive = 2;
 			}
 			Settings.Default.SidebarActiveLevel = nudSidebar.Value;
+			alwaysDeactivateOnBatteryToolStripMenuItem.Image = (rbAeroOn.Checked ? Resources.checkMark : null);
+			neverDeactivateOnBatteryToolStripMenuItem.Image = (rbAeroOff.Checked ? Resources.checkMark : null);
+			alwaysDeactivateOnBatteryToolStripMenuItem1.Image = (rbSidebarOn.Checked ? Resources.checkMark : null);
+			neverDeactivateOnBatteryToolStripMenuItem1.Image = (rbSidebarOff.Checked ? Resources.checkMark : null);
 			Settings.Default.DisableNotifications = cbNotifyShow.Checked;
 			Settings.Default.RunInStartup = cbStartup.Checked;
 			gbSidebar.Enabled = PowerMngr.IsSidebarActiveOnStartup;
 			windowsSidebarToolStripMenuItem.Visible = gbSidebar.Enabled;
 
-			// These reads depend on both lists having a selected item.
-			Settings.Default.PWBattery = (cbBut.SelectedItem as PowerPlan).Id;
-			Settings.Default.PWPlug = (cbPlug.SelectedItem as PowerPlan).Id;
+			// A list without a selection (its stored plan was deleted) keeps the stored plan.
+			Settings.Default.PWBattery = (cbBut.SelectedItem as PowerPlan)?.Id ?? Settings.Default.PWBattery;
+			Settings.Default.PWPlug = (cbPlug.SelectedItem as PowerPlan)?.Id ?? Settings.Default.PWPlug;
 			Settings.Default.Save();
 		}
 
@@ -1172,8 +1176,9 @@ namespace VistaBatterySaver
 		private void exitToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			PowerMngr.GetManager().UnregisterForPowerNotifications();
-			// ExitThread ends the message loop without closing events, which OnClosing would
-			// cancel under Mono. The icon is hidden first, so it leaves the tray at once.
+			// ExitThread ends the message loop without closing events, which OnClosing cancels
+			// under Mono, where it gets no close reason. The icon is hidden first, so it leaves
+			// the tray at once.
 			notifyIcon.Visible = false;
 			Application.ExitThread();
 		}
@@ -1210,14 +1215,15 @@ namespace VistaBatterySaver
 		#region Form events
 
 		/// <summary>
-		/// Closing is always cancelled, so the form only hides and the app stays in the tray.
-		/// Close() in the Apply and Cancel handlers therefore never destroys the form.
+		/// The user's own closing is cancelled, so the form only hides and the app stays in the
+		/// tray. Close() in the Apply and Cancel handlers therefore never destroys the form. An
+		/// application exit or Windows' shutdown is not cancelled. Mono passes no close reason.
 		/// </summary>
 		protected override void OnClosing(CancelEventArgs e)
 		{
 			Hide();
 			Settings.Default.LastLocation = Location;
-			e.Cancel = true;
+			e.Cancel = !(e is FormClosingEventArgs) || ((FormClosingEventArgs)e).CloseReason == CloseReason.UserClosing;
 
 			base.OnClosing(e);
 		}
@@ -1263,7 +1269,9 @@ namespace VistaBatterySaver
 
 		private void btCancel_Click(object sender, EventArgs e)
 		{
-			// Dialog edits are discarded by reloading the controls from Settings.Default.
+			// Dialog edits are discarded: the handlers already wrote them to Settings.Default, so
+			// the stored settings are reloaded first, then the controls from them.
+			Settings.Default.Reload();
 			initSettings();
 			Close();
 		}
@@ -1285,7 +1293,9 @@ namespace VistaBatterySaver
 
 		private void disableMessage_BalloonTipClicked(object sender, EventArgs e)
 		{
-			// Clicking the balloon overrides detection and treats the Sidebar as active.
+			// Clicking the balloon overrides detection and treats the Sidebar as active. A click
+			// raises no BalloonTipClosed, so the handlers are detached here too.
+			disableMessage_BalloonTipClosed(sender, e);
 			gbSidebar.Enabled = true;
 			PowerMngr.IsSidebarActiveOnStartup = true;
 			windowsSidebarToolStripMenuItem.Visible = gbSidebar.Enabled;

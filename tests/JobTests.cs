@@ -133,11 +133,23 @@ namespace VistaBatterySaver.Tests {
 			notify.Checked = false;
 			startup.Checked = false;
 			level.Value = 10;
+			Get<RadioButton>("rbAeroOn").Checked = true;
 			Call("btCancel_Click");
 			Assert.Equal("High performance", plug.SelectedItem.ToString());
 			Assert.True(notify.Checked);
 			Assert.True(startup.Checked);
 			Assert.Equal(45m, level.Value);
+			Assert.True(Get<RadioButton>("rbAeroOff").Checked);
+
+			// The stored battery plan was deleted: its list has no selection, and Apply keeps it.
+			Write("plans", High + " High performance\n" + Saver + " Power saver");
+			Call("btCancel_Click");
+			Assert.Null(battery.SelectedItem);
+			notify.Checked = false;
+			Call("btApply_Click");
+			Settings.Default.Reload();
+			Assert.Equal(Balanced, Settings.Default.PWBattery);
+			Assert.False(Settings.Default.DisableNotifications);
 		}
 
 		[Fact]
@@ -180,6 +192,13 @@ namespace VistaBatterySaver.Tests {
 			Assert.False(Get<NotifyIcon>("notifyIcon").Visible);
 			Write("battery", "dc 20");
 			Assert.False(Pump(Saver.ToString()));
+
+			// Windows' Application.Exit hands OnClosing its reason: only the user's own close is cancelled.
+			foreach (CloseReason reason in new[] { CloseReason.UserClosing, CloseReason.ApplicationExitCall }) {
+				FormClosingEventArgs closing = new FormClosingEventArgs(reason, false);
+				typeof(Form).GetMethod("OnClosing", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Form, new object[] { closing });
+				Assert.Equal(reason == CloseReason.UserClosing, closing.Cancel);
+			}
 		}
 	}
 }
