@@ -131,7 +131,7 @@ namespace VistaBatterySaver
 		private System.Windows.Forms.Label lblOnBattery;
 		private System.Windows.Forms.PictureBox pbBat;
 		private System.Windows.Forms.ComboBox cbPlug;
-		private System.Windows.Forms.ComboBox cbBut;
+		private System.Windows.Forms.ComboBox cbBat;
 		private System.Windows.Forms.PictureBox pbPlug;
 
 		protected override void Dispose(bool disposing)
@@ -199,7 +199,7 @@ namespace VistaBatterySaver
 			this.cbStartup = new System.Windows.Forms.CheckBox();
 			this.gbPlan = new System.Windows.Forms.GroupBox();
 			this.cbPlug = new System.Windows.Forms.ComboBox();
-			this.cbBut = new System.Windows.Forms.ComboBox();
+			this.cbBat = new System.Windows.Forms.ComboBox();
 			this.pbPlug = new System.Windows.Forms.PictureBox();
 			this.pbBat = new System.Windows.Forms.PictureBox();
 			this.lblPluggedIn = new System.Windows.Forms.Label();
@@ -741,7 +741,7 @@ namespace VistaBatterySaver
 			resources.ApplyResources(this.gbPlan, "gbPlan");
 			this.gbPlan.BackgroundImage = null;
 			this.gbPlan.Controls.Add(this.cbPlug);
-			this.gbPlan.Controls.Add(this.cbBut);
+			this.gbPlan.Controls.Add(this.cbBat);
 			this.gbPlan.Controls.Add(this.pbPlug);
 			this.gbPlan.Controls.Add(this.pbBat);
 			this.gbPlan.Controls.Add(this.lblPluggedIn);
@@ -761,16 +761,16 @@ namespace VistaBatterySaver
 			this.cbPlug.FormattingEnabled = true;
 			this.cbPlug.Name = "cbPlug";
 			// 
-			// cbBut
+			// cbBat
 			// 
-			this.cbBut.AccessibleDescription = null;
-			this.cbBut.AccessibleName = null;
-			resources.ApplyResources(this.cbBut, "cbBut");
-			this.cbBut.BackgroundImage = null;
-			this.cbBut.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.cbBut.Font = null;
-			this.cbBut.FormattingEnabled = true;
-			this.cbBut.Name = "cbBut";
+			this.cbBat.AccessibleDescription = null;
+			this.cbBat.AccessibleName = null;
+			resources.ApplyResources(this.cbBat, "cbBat");
+			this.cbBat.BackgroundImage = null;
+			this.cbBat.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.cbBat.Font = null;
+			this.cbBat.FormattingEnabled = true;
+			this.cbBat.Name = "cbBat";
 			// 
 			// pbPlug
 			// 
@@ -934,12 +934,12 @@ namespace VistaBatterySaver
 			windowsSidebarToolStripMenuItem.Visible = gbSidebar.Enabled;
 
 			initPlans();
-			cbBut.Items.Clear();
+			cbBat.Items.Clear();
 			cbPlug.Items.Clear();
 			for (int i = 0; i < plans.Count; i++)
 			{
 				cbPlug.Items.Add(plans[i]);
-				cbBut.Items.Add(plans[i]);
+				cbBat.Items.Add(plans[i]);
 			}
 
 			// When no plans are stored yet, both lists select the currently active plan. IndexOf
@@ -947,7 +947,7 @@ namespace VistaBatterySaver
 			// list keeps no selection.
 			if (Settings.Default.PWBattery == Guid.Empty && Settings.Default.PWPlug == Guid.Empty)
 			{
-				cbBut.SelectedIndex = plans.IndexOf(new PowerPlan(Helper.GetActivePower()));
+				cbBat.SelectedIndex = plans.IndexOf(new PowerPlan(Helper.GetActivePower()));
 				cbPlug.SelectedIndex = plans.IndexOf(new PowerPlan(Helper.GetActivePower()));
 			}
 			else
@@ -958,7 +958,7 @@ namespace VistaBatterySaver
 				{
 					if (plans[i].Id == Settings.Default.PWBattery)
 					{
-						cbBut.SelectedIndex = i;
+						cbBat.SelectedIndex = i;
 					}
 					if (plans[i].Id == Settings.Default.PWPlug)
 					{
@@ -1021,7 +1021,7 @@ namespace VistaBatterySaver
 			windowsSidebarToolStripMenuItem.Visible = gbSidebar.Enabled;
 
 			// A list without a selection (its stored plan was deleted) keeps the stored plan.
-			Settings.Default.PWBattery = (cbBut.SelectedItem as PowerPlan)?.Id ?? Settings.Default.PWBattery;
+			Settings.Default.PWBattery = (cbBat.SelectedItem as PowerPlan)?.Id ?? Settings.Default.PWBattery;
 			Settings.Default.PWPlug = (cbPlug.SelectedItem as PowerPlan)?.Id ?? Settings.Default.PWPlug;
 			Settings.Default.Save();
 		}

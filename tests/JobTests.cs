@@ -19,7 +19,7 @@ namespace VistaBatterySaver.Tests {
 			Settings.Default.PWPlug = High;
 			Settings.Default.PWBattery = quiet;
 			Open();
-			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBut");
+			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBat");
 			string[] names = { "Balanced", "High performance", "Quiet" };
 			Assert.Equal(names, plug.Items.Cast<object>().Select(p => p.ToString()));
 			Assert.Equal(names, battery.Items.Cast<object>().Select(p => p.ToString()));
@@ -110,7 +110,7 @@ namespace VistaBatterySaver.Tests {
 		[Fact]
 		public void ApplyStoresTheSettingsAndCancelBringsThemBack() {
 			Open();
-			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBut");
+			ComboBox plug = Get<ComboBox>("cbPlug"), battery = Get<ComboBox>("cbBat");
 			CheckBox notify = Get<CheckBox>("cbNotifyShow"), startup = Get<CheckBox>("cbStartup");
 			NumericUpDown level = Get<NumericUpDown>("nudAero");
 			Get<RadioButton>("rbAeroOff").Checked = true;

@@ -49,7 +49,7 @@ namespace VistaBatterySaver.Tests {
 			Settings.Default.PWPlug = Settings.Default.PWBattery = Guid.Empty;
 			Open();
 			Assert.Equal("High performance", Get<ComboBox>("cbPlug").SelectedItem.ToString());
-			Assert.Equal("High performance", Get<ComboBox>("cbBut").SelectedItem.ToString());
+			Assert.Equal("High performance", Get<ComboBox>("cbBat").SelectedItem.ToString());
 		}
 	}
 }
