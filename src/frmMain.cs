@@ -1321,7 +1321,7 @@ namespace VistaBatterySaver
 			{
 				if (!Settings.Default.DisableNotifications)
 				{
-					notifyIcon.ShowBalloonTip(5000, (isEnabled ? Resources.msgAeroEnabled : Resources.msnAeroDisabled), string.Empty, ToolTipIcon.Info);
+					notifyIcon.ShowBalloonTip(5000, (isEnabled ? Resources.msgAeroEnabled : Resources.msgAeroDisabled), string.Empty, ToolTipIcon.Info);
 				}
 			}
 		}

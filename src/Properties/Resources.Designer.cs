@@ -71,9 +71,9 @@ namespace VistaBatterySaver.Properties {
             }
         }
         
-        internal static string msnAeroDisabled {
+        internal static string msgAeroDisabled {
             get {
-                return ResourceManager.GetString("msnAeroDisabled", resourceCulture);
+                return ResourceManager.GetString("msgAeroDisabled", resourceCulture);
             }
         }
         
