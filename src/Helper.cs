@@ -82,7 +82,7 @@ namespace VistaBatterySaver {
 		/// </summary>
 		public static bool IsSidebarRunning {
 			get {
-				IntPtr[] proc = GetProcessHandle("sidebar.exe");
+				IntPtr[] proc = GetProcessIds("sidebar.exe");
 				return proc != null && proc.Length > 0;
 			}
 		}
@@ -153,7 +153,7 @@ namespace VistaBatterySaver {
 		/// </summary>
 		/// <param name="enable">Boolean to enable or disable</param>
 		public static void EnableSidebar(bool enable) {
-			IntPtr[] proc = GetProcessHandle("sidebar.exe");
+			IntPtr[] proc = GetProcessIds("sidebar.exe");
 			if (enable) {
 				// The Sidebar is started only when no running instance was found.
 				if (proc == null || proc.Length == 0) {
@@ -183,7 +183,7 @@ namespace VistaBatterySaver {
 		/// </summary>
 		/// <param name="applicationName">name of application working now, like calc.exe</param>
 		/// <returns>The process ids of every match, empty if not exists, null if processes cannot be listed</returns>
-		public static IntPtr[] GetProcessHandle(string applicationName) {
+		public static IntPtr[] GetProcessIds(string applicationName) {
 			List<IntPtr> processRunning = new List<IntPtr>();
 			IntPtr handle = IntPtr.Zero;
 

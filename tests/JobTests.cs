@@ -158,7 +158,7 @@ namespace VistaBatterySaver.Tests {
 			Assert.True(Pump(() => Helper.IsSidebarRunning));
 			Helper.EnableSidebar(true);
 			StartSidebar();
-			Assert.True(Pump(() => Helper.GetProcessHandle("sidebar.exe").Length == 2));
+			Assert.True(Pump(() => Helper.GetProcessIds("sidebar.exe").Length == 2));
 			Helper.EnableSidebar(false);
 			Assert.True(Pump(() => !Helper.IsSidebarRunning));
 		}
