@@ -34,14 +34,14 @@ namespace VistaBatterySaver {
 		public static bool IsVistaAeroSupport {
 			get {
 				OperatingSystem osver = Environment.OSVersion;
-				int flag = 0;
+				int productType = 0;
 
-				bool gpi = NativeMethods.GetProductInfo(osver.Version.Major, osver.Version.Minor, osver.Version.MajorRevision, osver.Version.MinorRevision, out flag);
+				bool gpi = NativeMethods.GetProductInfo(osver.Version.Major, osver.Version.Minor, osver.Version.MajorRevision, osver.Version.MinorRevision, out productType);
 
 				// Only major version 6 qualifies. The edition exclusions apply only when
 				// GetProductInfo succeeds, so if that call fails every 6.x edition counts as
 				// supported.
-				return (osver.Version.Major == 6) && !(gpi && ((flag == PRODUCT_HOME_BASIC) || (flag == PRODUCT_HOME_BASIC_N) || (flag == PRODUCT_UNDEFINED) || (flag == PRODUCT_STARTER)));
+				return (osver.Version.Major == 6) && !(gpi && ((productType == PRODUCT_HOME_BASIC) || (productType == PRODUCT_HOME_BASIC_N) || (productType == PRODUCT_UNDEFINED) || (productType == PRODUCT_STARTER)));
 			}
 		}
 
@@ -101,11 +101,11 @@ namespace VistaBatterySaver {
 		/// </summary>
 		internal static bool IsSidebarInStartup {
 			get {
-				RegistryKey rWSC = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
+				RegistryKey run = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
 				// The Sidebar counts as in startup only when its Run value exists and is
 				// non-empty.
-				bool is_startup = rWSC.GetValue("Sidebar", String.Empty).ToString().Length > 0;
-				rWSC.Close();
+				bool is_startup = run.GetValue("Sidebar", String.Empty).ToString().Length > 0;
+				run.Close();
 				return is_startup;
 			}
 		}
@@ -244,7 +244,7 @@ namespace VistaBatterySaver {
 			// get size of guid
 			uint SchemeGuidSize = (uint)Marshal.SizeOf(SchemeGuid);
 
-			Dictionary<Guid, string> desired = new Dictionary<Guid, string>();
+			Dictionary<Guid, string> schemes = new Dictionary<Guid, string>();
 
 			// list all schemes
 			while (NativeMethods.PowerEnumerate(
@@ -259,11 +259,11 @@ namespace VistaBatterySaver {
 				// Entries that report a zero size are skipped.
 				if (SchemeGuidSize != 0) {
 					// Dictionary.Add throws if the same scheme GUID is reported twice.
-					desired.Add(SchemeGuid, GetPowerName(SchemeGuid));
+					schemes.Add(SchemeGuid, GetPowerName(SchemeGuid));
 				}
 			}
 
-			return desired;
+			return schemes;
 		}
 		/// <summary>
 		/// Get a power scheme "real" name.
@@ -274,7 +274,7 @@ namespace VistaBatterySaver {
 			string result = String.Empty;
 			// See if we need an extra size buffer for a description.
 			IntPtr DescBuf = IntPtr.Zero;
-			uint DescBufSize = 0; ;
+			uint DescBufSize = 0;
 
 			// The first call passes no buffer and only asks for the required size in bytes.
 			NativeMethods.PowerReadFriendlyName(
