@@ -1140,7 +1140,7 @@ namespace VistaBatterySaver
 
 		#endregion
 
-		#region Menu / toray icon handlers
+		#region Menu / tray icon handlers
 
 		private void notifyIcon_MouseClick(object sender, MouseEventArgs e)
 		{
